@@ -1,0 +1,7 @@
+namespace PrepaidMini
+{
+    public static class BillPaymentConstant
+    {
+        public static int NumberOfCategories = 9;
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+
+namespace PrepaidMini.Interfaces
+{
+    public interface ITimer
+    {
+        DateTime Current();
+
+        void Reset();
+
+        void Expire();
+    }
+}

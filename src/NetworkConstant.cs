@@ -1,0 +1,23 @@
+namespace PrepaidMini
+{
+    /// <summary>
+    /// These are const, so each value is copied into every assembly that reads it. Changing one
+    /// means rebuilding those callers.
+    /// </summary>
+    public static class NetworkConstant
+    {
+        /// <summary>
+        /// This is only an origin with no path. The entries below are full endpoint URLs.
+        /// </summary>
+        public const string BaseAddress = "http://prepaidupdate.example";
+        public const string ReportsAddress = "http://salesapi.example/api/Sales/GetPaxTerminalSales";
+        public const string OrdersAddress = "http://salesapi.example/api/orders/addorder";
+        public const string ExecuteOrdersAddress = "http://salesapi.example/api/orders/executeorder";
+        public const string BillPaymentAddress = "http://salesapi.example/api/billpayment";
+        public const string SunPassDocumentInfoAddress = "http://salesapi.example/api/sunpass/getsunpassdocumentsinfo";
+        public const string PasswordVerification = "https://salesapi.example/api/Merchant/ValidateBySerial";
+        public const string EmailSender = "http://salesapi.example/api/ReceiptServices/SendEmail";
+        public const string SmsSender = "https://messaging.example/sms/SendSMS/send";
+        public const string SunpassTransponderInfoAddress = "http://salesapi.example/api/sunpass/getsunpasstransporderinfonoauth";
+    }
+}

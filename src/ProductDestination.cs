@@ -1,0 +1,11 @@
+namespace PrepaidMini
+{
+    public enum ProductDestination
+    {
+        /// <summary>
+        /// Domestic is zero, so it is the default value.
+        /// </summary>
+        Domestic,
+        International
+    }
+}

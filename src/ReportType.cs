@@ -1,0 +1,14 @@
+namespace PrepaidMini
+{
+    public enum ReportType
+    {
+        /// <summary>
+        /// Today is zero, so it is the default value.
+        /// </summary>
+        Today,
+        Week,
+        Month,
+        Range,
+        Day
+    }
+}
