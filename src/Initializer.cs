@@ -4,7 +4,6 @@ using PrepaidMini.Extensions;
 using PrepaidMini.Interfaces;
 using PrepaidMini.Model.Database;
 using PrepaidMini.Model.Demo;
-using PrepaidMini.UpdatersGeneric;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,5 +1,4 @@
 using System.Windows.Controls;
-using PrepaidMini.Domain;
 
 namespace PrepaidMini.Controls
 {

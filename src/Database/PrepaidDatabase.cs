@@ -291,7 +291,7 @@ namespace PrepaidMini.Database
             // Each value is wrapped in single quotes, with any embedded quote doubled, for example
             // O'Neil becomes 'O''Neil'. An empty list gives "()", which SQLite treats as an empty
             // set, so every product of that type is deleted.
-            var productCodes = "(" + string.Join(",", products.Select(x => "'" + Convert.ToString(x).Replace("'", "''") + "'")) + ")";
+            var productCodes = "(" + string.Join(",", products.Select(x => "'" + x.Code.Replace("'", "''") + "'")) + ")";
             try
             {
                 lock (dataLock)

@@ -94,7 +94,7 @@ namespace PrepaidMini.Pages
             if (sender is SunPassType type)
             {
                 Account = orderRequest.AccountNumber;
-                ProductName = type == SunPassType.Transponder ?
+                ProductName = type == SunPassType.Replenishment ?
                                             "Sunpass Transponder Replenishment" :
                                             "Traffic Documents";
             }

@@ -87,7 +87,7 @@ namespace PrepaidMini.Pages
             // Set on the field rather than the property because DataContext is assigned later, and
             // the first binding reads it then.
             authorizationTitle = title;
-            Keyboard = isNumericKeyboard ? KeyboardType.NumericKeyboard : KeyboardType.AlphaNumericKeyboard;
+            Keyboard = isNumericKeyboard ? KeyboardType.NumericKeyboard : KeyboardType.FullKeyboard;
 
             DataContext = this;
 

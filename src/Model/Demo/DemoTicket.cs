@@ -164,4 +164,61 @@ Expires on: {DateTime.Now.AddYears(1):g}
                     }";
         }
     }
+
+    /// <summary>
+    /// Sample pinless receipt: the registered phone and the access numbers to dial from it.
+    /// </summary>
+    public class PrepaidPinless : DemoTicketBase, IDemoTicket
+    {
+        private readonly AddOrderRequest orderRequest;
+
+        public PrepaidPinless(AddOrderRequest orderRequest)
+        {
+            this.orderRequest = orderRequest;
+        }
+
+        public string GetTicket()
+        {
+            return $"{this.GetTicketHeader()}^{this.GetTicketDetails(this.orderRequest)}^" +
+                   $"Registered Phone:{App.Initializer.CurrentProduct.PhoneNumber}" +
+                   $"^Dial / Marque:{this.GetTicketPhones()}" +
+                   $"^{this.GetTicketFooter()}";
+        }
+    }
+
+    public class PrepaidSunPass : DemoTicketBase, IDemoTicket
+    {
+        private readonly AddOrderRequest orderRequest;
+
+        public PrepaidSunPass(AddOrderRequest orderRequest)
+        {
+            this.orderRequest = orderRequest;
+        }
+
+        public string GetTicket()
+        {
+            return $"{this.GetTicketHeader()}^{this.GetTicketDetails(this.orderRequest)}^" +
+                   $"Transponder:{this.orderRequest.AccountNumber}" +
+                   $"^{this.GetTicketFooter()}";
+        }
+    }
+
+    public class PrepaidSunPassDocument : DemoTicketBase, IDemoTicket
+    {
+        private readonly AddOrderRequest orderRequest;
+
+        public PrepaidSunPassDocument(AddOrderRequest orderRequest)
+        {
+            this.orderRequest = orderRequest;
+        }
+
+        public string GetTicket()
+        {
+            return $"{this.GetTicketHeader()}^{this.GetTicketDetails(this.orderRequest)}^" +
+                   $"Document:{this.orderRequest.AccountNumber}" +
+                   $"^License Plate:{this.orderRequest.LicensePlate}" +
+                   $"^Payment:{this.orderRequest.PaymentKeyWord}" +
+                   $"^{this.GetTicketFooter()}";
+        }
+    }
 }

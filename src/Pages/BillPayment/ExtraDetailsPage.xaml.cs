@@ -13,6 +13,8 @@ using PrepaidMini.Utilities;
 
 namespace PrepaidMini.Pages.BillPayment
 {
+    using ExtraDetail = Model.BillPayment.ExtraDetail;
+
     /// <summary>
     /// Interaction logic for ExtraDetailsPage.xaml
     /// </summary>

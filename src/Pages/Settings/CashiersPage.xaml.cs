@@ -33,7 +33,7 @@ namespace PrepaidMini.Pages.Settings
         /// Field 0 is the cashier number and takes digits only; field 1 is the name and takes any
         /// key.
         /// </summary>
-        public KeyboardType Keyboard { get { return activeField == 0 ? KeyboardType.NumericKeyboard : KeyboardType.AlphaNumericKeyboard; } }
+        public KeyboardType Keyboard { get { return activeField == 0 ? KeyboardType.NumericKeyboard : KeyboardType.FullKeyboard; } }
 
         public List<Cashier> CashiersList { get; set; }
 

@@ -1,0 +1,7 @@
+namespace PrepaidMini.Model.Server.Tolls
+{
+    public class SunPassTransData
+    {
+        public decimal CurrentBalanceField { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace PrepaidMini.ModelServer
+{
+    public class ExecuteOrderResponse : CommandResponse
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace PrepaidMini.ModelServer
+{
+    public class PasswordResponse
+    {
+        public int Status { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace PrepaidMini.ModelServer
+{
+    public class RequestedDocumentField
+    {
+        public string documentIdField { get; set; }
+        public double documentPaymentAmountField { get; set; }
+    }
+}
