@@ -54,7 +54,7 @@ namespace PrepaidMini
                             response = JsonConvert.DeserializeObject<BPResponse<BPCategories>>(e.Result);
                         }
                     };
-                    await client.UploadStringTaskAsync(new Uri("https://services-api.example/api/billpayment/GetBillPaymentCategories"), "POST",
+                    await client.UploadStringTaskAsync(new Uri(NetworkConstant.Resolve(NetworkConstant.BillPaymentAddress) + "/GetBillPaymentCategories"), "POST",
                         $"MerchantId={merchantId}");
 
                     //save the received data
@@ -111,7 +111,7 @@ namespace PrepaidMini
                 {
                     try
                     {
-                        await client.UploadStringTaskAsync(new Uri("https://services-api.example/api/billpayment/GetBillersByCategory"), "POST",
+                        await client.UploadStringTaskAsync(new Uri(NetworkConstant.Resolve(NetworkConstant.BillPaymentAddress) + "/GetBillersByCategory"), "POST",
                             $"MerchantId= {merchantId}&CategoryId={category.ShortName}");
                     }
                     catch (Exception ex)

@@ -50,7 +50,7 @@ namespace PrepaidMini
                             ErrorMessage     = response.ErrorMessage;
                         }
                     };
-                    await client.UploadStringTaskAsync(new Uri("https://services-api.example/api/ReceiptServices/SendEmail"), "POST",
+                    await client.UploadStringTaskAsync(new Uri(NetworkConstant.Resolve(NetworkConstant.EmailSender)), "POST",
                         JsonConvert.SerializeObject(new EmailRequest { To = to, Subject = subject, Body = WebUtility.UrlEncode(body),
                             SerialNumber = App.Initializer.DeviceIdentifier } )
                     );

@@ -68,7 +68,7 @@ namespace PrepaidMini
             if (imagesToUpdate != null) {
                 await imagesToUpdate.ForEachAsync(s =>
                     DownloadFileAsync(
-                        $"http://catalog-updates.example/api/images/{Path.GetFileNameWithoutExtension(s)}",
+                        $"{NetworkConstant.Resolve(NetworkConstant.BaseAddress)}/api/images/{Path.GetFileNameWithoutExtension(s)}",
                         s));
             }
         }

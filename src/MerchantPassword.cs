@@ -24,7 +24,7 @@ namespace PrepaidMini
                             isPasswordValid = response.Status == 200;
                         }
                     };
-                    await client.UploadStringTaskAsync(new Uri("https://services-api.example/api/Merchant/ValidateBySerial"), "POST",
+                    await client.UploadStringTaskAsync(new Uri(NetworkConstant.Resolve(NetworkConstant.PasswordVerification)), "POST",
                         JsonConvert.SerializeObject(new PasswordRequest { SerialNumber = App.Initializer.DeviceIdentifier, MerchantPassword = merchantPassword } )
                     );
                 }

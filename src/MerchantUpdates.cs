@@ -45,7 +45,7 @@ namespace PrepaidMini
                             database.SaveMerchantDetails(App.Initializer.Merchant);
                         }
                     };
-                    await client.DownloadDataTaskAsync(new Uri("http://catalog-updates.example" +
+                    await client.DownloadDataTaskAsync(new Uri(NetworkConstant.Resolve(NetworkConstant.BaseAddress) +
                                                            $"/api/merchants/IdentityBySerial/?serialNumber={serialNumber}" +
                                                            $"&versionNumber={Version.Number}" +
                                                            $"&extraDetails="));

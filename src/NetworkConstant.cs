@@ -1,3 +1,6 @@
+using System;
+using System.Configuration;
+
 namespace PrepaidMini
 {
     /// <summary>
@@ -19,5 +22,19 @@ namespace PrepaidMini
         public const string EmailSender = "http://salesapi.example/api/ReceiptServices/SendEmail";
         public const string SmsSender = "https://messaging.example/sms/SendSMS/send";
         public const string SunpassTransponderInfoAddress = "http://salesapi.example/api/sunpass/getsunpasstransporderinfonoauth";
+
+        /// <summary>
+        /// The address as the callers reach it: the ServerAddress app setting, when present,
+        /// replaces its scheme, host and port and keeps its path.
+        /// </summary>
+        public static string Resolve(string address)
+        {
+            var serverAddress = ConfigurationManager.AppSettings["ServerAddress"];
+            if (string.IsNullOrEmpty(serverAddress))
+            {
+                return address;
+            }
+            return serverAddress.TrimEnd('/') + address.Substring(new Uri(address).GetLeftPart(UriPartial.Authority).Length);
+        }
     }
 }

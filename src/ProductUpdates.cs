@@ -47,7 +47,7 @@ namespace PrepaidMini
                                 Encoding.Default.GetString(e.Result));
                         }
                     };
-                    await client.DownloadDataTaskAsync(new Uri("http://catalog-updates.example" +
+                    await client.DownloadDataTaskAsync(new Uri(NetworkConstant.Resolve(NetworkConstant.BaseAddress) +
                                                                $"/api/products?merchantId={merchantId}&productType={(int)productType}"));
 
                     //save the received data
@@ -81,7 +81,7 @@ namespace PrepaidMini
                                 Encoding.Default.GetString(e.Result));
                         }
                     };
-                    await client.DownloadDataTaskAsync(new Uri("http://catalog-updates.example" +
+                    await client.DownloadDataTaskAsync(new Uri(NetworkConstant.Resolve(NetworkConstant.BaseAddress) +
                                                                $"/api/merchants/IndexByMerchant/?merchantId={merchantId}"));
 
                     //save the received data

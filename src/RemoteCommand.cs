@@ -63,7 +63,7 @@ namespace PrepaidMini
                             App.Initializer.UpdateDateTime = OrderResponse.UpdateNeeded ?? DateTime.MaxValue;
                         }
                     };
-                    await client.UploadStringTaskAsync(new Uri("https://services-api.example/api/orders/addorder"), "POST", 
+                    await client.UploadStringTaskAsync(new Uri(NetworkConstant.Resolve(NetworkConstant.OrdersAddress)), "POST", 
                         JsonConvert.SerializeObject(addOrderRequest));
                 }
                 catch (Exception ex) {
@@ -94,7 +94,7 @@ namespace PrepaidMini
                             App.Initializer.UpdateDateTime = OrderResponse.UpdateNeeded ?? DateTime.MaxValue;
                         }
                     };
-                    await client.UploadStringTaskAsync(new Uri("https://services-api.example/api/orders/executeorder"), "POST",
+                    await client.UploadStringTaskAsync(new Uri(NetworkConstant.Resolve(NetworkConstant.ExecuteOrdersAddress)), "POST",
                         JsonConvert.SerializeObject(executeOrderRequest));
                 }
                 catch (Exception ex)
@@ -127,7 +127,7 @@ namespace PrepaidMini
                             App.Initializer.UpdateDateTime = OrderResponse.UpdateNeeded ?? DateTime.MaxValue;
                         }
                     };
-                    await client.UploadStringTaskAsync(new Uri("https://services-api.example/api/Sales/GetPaxTerminalSales"), "POST",
+                    await client.UploadStringTaskAsync(new Uri(NetworkConstant.Resolve(NetworkConstant.ReportsAddress)), "POST",
                         JsonConvert.SerializeObject(reportRequest));
                 }
                 catch (Exception ex)

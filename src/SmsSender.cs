@@ -55,7 +55,7 @@ namespace PrepaidMini
                     };
 
                     var dateTimeToSend = DateTime.Now.ToShortDateString();
-                    await client.UploadStringTaskAsync(new Uri("https://sms-gateway.example/sms/SendSMS/send"),
+                    await client.UploadStringTaskAsync(new Uri(NetworkConstant.Resolve(NetworkConstant.SmsSender)),
                         "POST",
                         JsonConvert.SerializeObject(new SmsRequest {
                             Phone = phoneNumber,

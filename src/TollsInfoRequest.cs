@@ -47,7 +47,7 @@ namespace PrepaidMini
                                 docs.Clear();
                         }
                     };
-                    await client.UploadStringTaskAsync(new Uri("https://services-api.example/api/sunpass/getsunpassdocumentsinfo"), "POST",
+                    await client.UploadStringTaskAsync(new Uri(NetworkConstant.Resolve(NetworkConstant.SunPassDocumentInfoAddress)), "POST",
                         JsonConvert.SerializeObject(request) );
                 }
                 catch (Exception ex)
@@ -84,7 +84,7 @@ namespace PrepaidMini
                             TransInfoResponse = JsonConvert.DeserializeObject<SunPassTransInfoResponse>(e.Result);
                         }
                     };
-                    await client.UploadStringTaskAsync(new Uri("https://services-api.example/api/sunpass/getsunpasstransporderinfonoauth"), "POST",
+                    await client.UploadStringTaskAsync(new Uri(NetworkConstant.Resolve(NetworkConstant.SunpassTransponderInfoAddress)), "POST",
                         JsonConvert.SerializeObject(request));
                 }
                 catch (Exception ex)
