@@ -438,15 +438,15 @@ namespace PrepaidMini.Database
         }
 
         /// <summary>
-        /// sqlite-net turns Contains into a LIKE match, which ignores ASCII case. A '%' or '_' in
-        /// the search term acts as a wildcard.
+        /// sqlite-net turns Contains into instr, which minds case, so both sides are lowered: the
+        /// match ignores ASCII case.
         /// </summary>
         public IEnumerable<Product> GetProductsByName(string productName)
         {
             lock (dataLock)
             {
                 return database.Table<Model.Database.Product>()
-                    .Where(x => x.Name.Contains(productName))
+                    .Where(x => x.Name.ToLower().Contains(productName.ToLower()))
                     .OrderBy(y => y.Name);
             }
         }
