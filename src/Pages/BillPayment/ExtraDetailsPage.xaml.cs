@@ -87,8 +87,8 @@ namespace PrepaidMini.Pages.BillPayment
         // Create the details that the user will fill in
         private void InitializeExtraDetails()
         {
-            // Clear the details
-            details.Clear();
+            // Start a new list, so that the "Details" notification below shows the rebuilt fields
+            details = new List<ExtraDetail>();
 
             // Insert the Correct Details
             if (biller.SenderNameRequired && orderRequest.Amount >= biller.SenderNameAmountRequired)
