@@ -254,7 +254,7 @@ namespace PrepaidMini.Database
 						dbProduct.Name = product.Name;
 						dbProduct.Fee = product.Fees;
 						dbProduct.FeeType = product.FeeType;
-						dbProduct.ImageDate = dbProduct.ImageDate;
+						dbProduct.ImageDate = product.ImageDate;
 						dbProduct.DenominationsList = string.Join ("|", product.Denominations);
 						dbProduct.BarcodesList = string.Join ("|", product.BarCodes);
 						dbProduct.AskPhoneNumber = product.AskPhoneNumber;

@@ -261,7 +261,7 @@ namespace PrepaidMini.Database
                         databaseProduct.Name = product.Name;
                         databaseProduct.Fee = product.Fees;
                         databaseProduct.FeeType = product.FeeType;
-                        databaseProduct.ImageDate = databaseProduct.ImageDate; ;
+                        databaseProduct.ImageDate = product.ImageDate;
                         databaseProduct.DenominationsList = string.Join("|", product.Denominations);
                         databaseProduct.BarcodesList = string.Join("|", product.BarCodes);
                         databaseProduct.AskPhoneNumber = product.AskPhoneNumber;
@@ -342,7 +342,7 @@ namespace PrepaidMini.Database
         {
             lock (dataLock)
             {
-                return database.Table<Product>().OrderBy(x => x.Name);
+                return database.Table<Product>().OrderBy(x => x.Name).ToList();
             }
         }
 
@@ -396,7 +396,7 @@ namespace PrepaidMini.Database
             lock (dataLock)
             {
                 // The highest Index comes first.
-                return database.Table<SalesIndex>().OrderByDescending(x => x.Index);
+                return database.Table<SalesIndex>().OrderByDescending(x => x.Index).ToList();
             }
         }
 
@@ -447,7 +447,7 @@ namespace PrepaidMini.Database
             {
                 return database.Table<Model.Database.Product>()
                     .Where(x => x.Name.ToLower().Contains(productName.ToLower()))
-                    .OrderBy(y => y.Name);
+                    .OrderBy(y => y.Name).ToList();
             }
         }
 
@@ -457,7 +457,7 @@ namespace PrepaidMini.Database
             {
                 return database.Table<Model.Database.Product>()
                     .Where(x => x.CountryCode == countryCode)
-                    .OrderBy(y => y.Name);
+                    .OrderBy(y => y.Name).ToList();
             }
         }
 
@@ -467,7 +467,7 @@ namespace PrepaidMini.Database
             {
                 return database.Table<Model.Database.Country>()
                     .Where(x => x.Name.Contains(countryName))
-                    .OrderBy(y => y.Name);
+                    .OrderBy(y => y.Name).ToList();
             }
         }
 
@@ -555,6 +555,7 @@ namespace PrepaidMini.Database
                 var id = database.Table<BPBillerDetail>().FirstOrDefault(x => x.ShortName.Equals(billerDetails.ShortName))?.ID ?? 0;
                 if (id != 0)
                 {
+                    billerDetails.ID = id;
                     database.Update(billerDetails);
                 }
                 else
@@ -582,6 +583,7 @@ namespace PrepaidMini.Database
                 var id = database.Table<BPBillerPaymentOption>().FirstOrDefault(x => x.ProductId == paymentOption.ProductId)?.ID ?? 0;
                 if (id != 0)
                 {
+                    paymentOption.ID = id;
                     database.Update(paymentOption);
                 }
                 else
@@ -686,7 +688,7 @@ namespace PrepaidMini.Database
         {
             lock (dataLock)
             {
-                return database.Table<BPCategories>();
+                return database.Table<BPCategories>().ToList();
             }
         }
 
@@ -744,7 +746,7 @@ namespace PrepaidMini.Database
         {
             lock (dataLock)
             {
-                return database.Table<Cashier>().OrderBy(x => x.Name);
+                return database.Table<Cashier>().OrderBy(x => x.Name).ToList();
             }
         }
 

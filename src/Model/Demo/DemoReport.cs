@@ -21,7 +21,7 @@ namespace PrepaidMini.Model.Demo
         public DemoReport(PrepaidDatabase database)
         {
             var rnd = new Random(DateTime.Now.Millisecond);
-            // An empty product table makes rnd.Next throw on a negative bound.
+            // An empty product table makes the product index throw.
             var products = database.GetAllProducts().ToList();
 
             //Build some static demo data
@@ -31,7 +31,7 @@ namespace PrepaidMini.Model.Demo
                 // cashiers are numbered 0 to 2.
                 this.Report.Add(new DemoReportProduct
                 {
-                    Name = products[rnd.Next(products.Count - 1)].Name,
+                    Name = products[rnd.Next(products.Count)].Name,
                     Price = rnd.Next(MaxReportItems),
                     Date = DateTime.Now.AddDays(-rnd.Next(30)),
                     Cashier = rnd.Next(3)
