@@ -43,7 +43,7 @@ namespace PrepaidMini
                                                         }
                                                     };
 
-                    await client.UploadStringTaskAsync(new Uri(string.Format("{0}/GetBillPaymentCategories", "http://services.example/api/billpayment")), "POST", string.Format("MerchantId={0}", this.merchantId));
+                    await client.UploadStringTaskAsync(new Uri(string.Format("{0}/GetBillPaymentCategories", "https://services.example/api/billpayment")), "POST", string.Format("MerchantId={0}", this.merchantId));
                     await Task.Run(() =>
                                {
                                    database.SaveBPCategories(null);
@@ -65,10 +65,12 @@ namespace PrepaidMini
 
         public async Task<Exception> DownloadBillerAsync(BPCategories category, int timeOut = 45000)
         {
+            Exception error = null;
+            Task saving = Task.CompletedTask;
             using (var client = new WebClient())
             {
                 client.Headers.Add(HttpRequestHeader.ContentType, "application/x-www-form-urlencoded");
-                client.UploadStringCompleted += async (sender, e) =>
+                client.UploadStringCompleted += (sender, e) =>
                                                 {
                                                     if (e.Cancelled)
                                                     {
@@ -85,10 +87,11 @@ namespace PrepaidMini
                                                                 throw new Exception(result.ErrorMessage);
                                                             }
 
-                                                            await database.SaveBPBillersList(result?.Data);
+                                                            saving = database.SaveBPBillersList(result?.Data);
                                                         }
                                                         catch (Exception ex)
                                                         {
+                                                            error = ex;
                                                             MessageBox.Show(
                                                                 "There was an error during this operation.\n\n" + string.Format("ERROR: {0}", ex.Message),
                                                                 "Network Error",
@@ -109,7 +112,7 @@ namespace PrepaidMini
                 {
                     try
                     {
-                        await client.UploadStringTaskAsync(new Uri(string.Format("{0}/GetBillersByCategory", "http://services.example/api/billpayment")), "POST", string.Format("MerchantId= {0}&CategoryId={1}", this.merchantId, category.ShortName));
+                        await client.UploadStringTaskAsync(new Uri(string.Format("{0}/GetBillersByCategory", "https://services.example/api/billpayment")), "POST", string.Format("MerchantId= {0}&CategoryId={1}", this.merchantId, category.ShortName));
                     }
                     catch (Exception e)
                     {
@@ -118,7 +121,8 @@ namespace PrepaidMini
                 }
             }
 
-            return null;
+            await saving;
+            return error;
         }
     }
 }

@@ -77,12 +77,14 @@ namespace PrepaidMini
         //called by extra service button click
         public async Task<Exception> DownloadBillerAsync(BPCategories category, int timeOut = 45000)
         {
+            Exception error = null;
+            Task saving = Task.CompletedTask;
             using (WebClient client = new WebClient())
             {
                 client.Headers.Add(HttpRequestHeader.ContentType, "application/x-www-form-urlencoded");
 
-                //get data from server
-                client.UploadStringCompleted += async (sender, e) =>
+                //get data from server; the save is awaited below, before the method returns
+                client.UploadStringCompleted += (sender, e) =>
                 {
                     if (e.Cancelled) return;
                     if (e.Error == null)
@@ -94,10 +96,11 @@ namespace PrepaidMini
                             {
                                 throw new Exception(response.ErrorMessage);
                             }
-                            await database.SaveBPBillersList(response?.Data);
+                            saving = database.SaveBPBillersList(response?.Data);
                         }
                         catch (Exception ex)
                         {
+                            error = ex;
                             //network error window
                             MessageBox.Show("There was an error during this operation.\n\n" +
                                 $"ERROR: {ex.Message}", "Network Error", MessageBoxButton.OK, MessageBoxImage.Error);
@@ -120,7 +123,8 @@ namespace PrepaidMini
                     }
                 }
             }
-            return null;
+            await saving;
+            return error;
         }
     }
 }

@@ -35,7 +35,7 @@ namespace PrepaidMini
                                                         }
                                                     };
 
-                    await client.UploadStringTaskAsync(new Uri("http://services.example/api/ReceiptServices/SendEmail"), "POST", JsonConvert.SerializeObject(new EmailRequest()
+                    await client.UploadStringTaskAsync(new Uri("https://services.example/api/ReceiptServices/SendEmail"), "POST", JsonConvert.SerializeObject(new EmailRequest()
                     {
                         Body = WebUtility.UrlEncode(body),
                         SerialNumber = App.Initializer.DeviceIdentifier,

@@ -80,7 +80,7 @@ namespace PrepaidMini
             if (fullPath != null)
             {
                 await fullPath.ForEachAsync(
-                    s => DownloadFileAsync(string.Format("{0}/api/images/{1}", "http://updates.example", Path.GetFileNameWithoutExtension(s)), s, 45000));
+                    s => DownloadFileAsync(string.Format("{0}/api/images/{1}", "https://updates.example", Path.GetFileNameWithoutExtension(s)), s, 45000));
             }
         }
 

@@ -28,7 +28,7 @@ namespace PrepaidMini
                                                     {
                                                         if (e.Error == null)
                                                         {
-                                                            var deserializedMerchant = JsonConvert.DeserializeObject<TerminalReleaseDetails>(Encoding.Default.GetString(e.Result));
+                                                            var deserializedMerchant = JsonConvert.DeserializeObject<TerminalReleaseDetails>(Encoding.UTF8.GetString(e.Result));
                                                             App.Initializer.Merchant.MerchantId = deserializedMerchant.MerchantId;
                                                             App.Initializer.Merchant.TerminalId = deserializedMerchant.TerminalId;
                                                             App.Initializer.Merchant.CanExecuteSales = deserializedMerchant.CanReleaseOrders;
@@ -37,7 +37,7 @@ namespace PrepaidMini
                                                         }
                                                     };
 
-                    await client.DownloadDataTaskAsync(new Uri(string.Format("{0}/api/merchants/IdentityBySerial/?serialNumber={1}&versionNumber={2}&extraDetails=", "http://updates.example", serialNumber, 0.10m)));
+                    await client.DownloadDataTaskAsync(new Uri(string.Format("{0}/api/merchants/IdentityBySerial/?serialNumber={1}&versionNumber={2}&extraDetails=", "https://updates.example", serialNumber, 0.10m)));
                 }
             }
             catch(Exception e)

@@ -37,7 +37,7 @@ namespace PrepaidMini
                         if (e.Error == null)
                         {
                             var details = JsonConvert.DeserializeObject<TerminalReleaseDetails>(
-                                Encoding.Default.GetString(e.Result));
+                                Encoding.UTF8.GetString(e.Result));
                             App.Initializer.Merchant.MerchantId = details.MerchantId;
                             App.Initializer.Merchant.TerminalId = details.TerminalId;
                             App.Initializer.Merchant.CanExecuteSales = details.CanReleaseOrders;

@@ -12,16 +12,16 @@ namespace PrepaidMini
         /// <summary>
         /// This is only an origin with no path. The entries below are full endpoint URLs.
         /// </summary>
-        public const string BaseAddress = "http://prepaidupdate.example";
-        public const string ReportsAddress = "http://salesapi.example/api/Sales/GetPaxTerminalSales";
-        public const string OrdersAddress = "http://salesapi.example/api/orders/addorder";
-        public const string ExecuteOrdersAddress = "http://salesapi.example/api/orders/executeorder";
-        public const string BillPaymentAddress = "http://salesapi.example/api/billpayment";
-        public const string SunPassDocumentInfoAddress = "http://salesapi.example/api/sunpass/getsunpassdocumentsinfo";
+        public const string BaseAddress = "https://prepaidupdate.example";
+        public const string ReportsAddress = "https://salesapi.example/api/Sales/GetPaxTerminalSales";
+        public const string OrdersAddress = "https://salesapi.example/api/orders/addorder";
+        public const string ExecuteOrdersAddress = "https://salesapi.example/api/orders/executeorder";
+        public const string BillPaymentAddress = "https://salesapi.example/api/billpayment";
+        public const string SunPassDocumentInfoAddress = "https://salesapi.example/api/sunpass/getsunpassdocumentsinfo";
         public const string PasswordVerification = "https://salesapi.example/api/Merchant/ValidateBySerial";
-        public const string EmailSender = "http://salesapi.example/api/ReceiptServices/SendEmail";
+        public const string EmailSender = "https://salesapi.example/api/ReceiptServices/SendEmail";
         public const string SmsSender = "https://messaging.example/sms/SendSMS/send";
-        public const string SunpassTransponderInfoAddress = "http://salesapi.example/api/sunpass/getsunpasstransporderinfonoauth";
+        public const string SunpassTransponderInfoAddress = "https://salesapi.example/api/sunpass/getsunpasstransporderinfonoauth";
 
         /// <summary>
         /// The address as the callers reach it: the ServerAddress app setting, when present,

@@ -37,7 +37,7 @@ namespace PrepaidMini
                     {
                         if (e.Error == null)
                         {
-                            var result = Encoding.Default.GetString(e.Result);
+                            var result = Encoding.UTF8.GetString(e.Result);
                             products = JsonConvert.DeserializeObject<List<ProductResponse>>(result);
                         }
                     };
@@ -63,7 +63,7 @@ namespace PrepaidMini
                     {
                         if (e.Error == null)
                         {
-                            var result = Encoding.Default.GetString(e.Result);
+                            var result = Encoding.UTF8.GetString(e.Result);
                             indexes = JsonConvert.DeserializeObject<List<SalesIndexResponse>>(result);
                         }
                     };

@@ -44,7 +44,7 @@ namespace PrepaidMini
                     client.DownloadDataCompleted += (sender, e) => {
                         if (e.Error == null) {
                             products = JsonConvert.DeserializeObject<List<ProductResponse>>(
-                                Encoding.Default.GetString(e.Result));
+                                Encoding.UTF8.GetString(e.Result));
                         }
                     };
                     await client.DownloadDataTaskAsync(new Uri(NetworkConstant.Resolve(NetworkConstant.BaseAddress) +
@@ -78,7 +78,7 @@ namespace PrepaidMini
                     client.DownloadDataCompleted += (sender, e) => {
                         if (e.Error == null) {
                             indexes = JsonConvert.DeserializeObject<List<SalesIndexResponse>>(
-                                Encoding.Default.GetString(e.Result));
+                                Encoding.UTF8.GetString(e.Result));
                         }
                     };
                     await client.DownloadDataTaskAsync(new Uri(NetworkConstant.Resolve(NetworkConstant.BaseAddress) +

@@ -65,9 +65,10 @@ namespace PrepaidMini
                         })
                     );
                 }
-                catch (Exception)
+                catch (Exception ex)
                 {
                     SuccessfullySent = false;
+                    ErrorMessage = ex.Message;
                 }
             }
         }

@@ -33,9 +33,9 @@ namespace PrepaidMini
 
                             //Sometimes SunPass returns the document ID we ask for in the returned
                             //list of unpaid documents, duplicating info
-                            var listOfUnpaidDocs = DocInfoResponse.Data.unpaidDocumentListField;
-                            if (listOfUnpaidDocs.Count == 1 &&
-                                listOfUnpaidDocs[0].documentIdField == DocInfoResponse.Data.requestedDocumentField.documentIdField)
+                            var listOfUnpaidDocs = DocInfoResponse.Data?.unpaidDocumentListField;
+                            if (listOfUnpaidDocs?.Count == 1 &&
+                                listOfUnpaidDocs[0].documentIdField == DocInfoResponse.Data.requestedDocumentField?.documentIdField)
                             {
                                 listOfUnpaidDocs.Clear();
                             }

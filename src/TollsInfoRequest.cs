@@ -42,8 +42,8 @@ namespace PrepaidMini
                         if (e.Error == null)
                         {
                             DocInfoResponse = JsonConvert.DeserializeObject<SunPassDocsInfoResponse>(e.Result);
-                            var docs = DocInfoResponse.Data.unpaidDocumentListField;
-                            if (docs.Count == 1 && docs[0].documentIdField == DocInfoResponse.Data.requestedDocumentField.documentIdField)
+                            var docs = DocInfoResponse.Data?.unpaidDocumentListField;
+                            if (docs?.Count == 1 && docs[0].documentIdField == DocInfoResponse.Data.requestedDocumentField?.documentIdField)
                                 docs.Clear();
                         }
                     };
