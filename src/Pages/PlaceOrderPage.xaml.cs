@@ -230,7 +230,7 @@ namespace PrepaidMini.Pages
             }
 
             // Tickets use "^" as the line separator.
-            NavigationService.Navigate(new TicketPage(order.OrderResponse.Ticket.Replace("^", "\n")));
+            NavigationService.Navigate(new TicketPage((order.OrderResponse.Ticket ?? "").Replace("^", "\n")));
         }
 
         /// <summary>

@@ -196,8 +196,8 @@ namespace PrepaidMini.Pages.Settings
 
         private string GetDownloadButtonTitle()
         {
-            // Exact DateTime comparison, time of day included.
-            if (StartDate == EndDate)
+            // Compares the calendar days, not the time of day.
+            if (StartDate.Date == EndDate.Date)
             {
                 return string.Format("Download report for {0:MMMMM dd, yyyy}", StartDate);
             }
