@@ -227,9 +227,8 @@ namespace PrepaidMini.Pages.BillPayment
                 }
             }
 
-            // Requires the biller to have at least one payment option. Otherwise Item2 is null
-            // here.
-            Fee = PaymentOptions[0].Item2.FeeAmount.FormatCurrency();
+            // A biller with no payment option has a null Item2 here and starts at no fee.
+            Fee = (PaymentOptions[0].Item2?.FeeAmount ?? 0).FormatCurrency();
         }
 
         /// <summary>

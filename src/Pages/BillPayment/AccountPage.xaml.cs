@@ -203,9 +203,8 @@ namespace PrepaidMini.Pages.BillPayment
                 }
             }
 
-            // Column 0 sets the starting fee, so the biller needs at least one payment option
-            // here.
-            Fee = PaymentOptions[0].Item2.FeeAmount.FormatCurrency();
+            // Column 0 sets the starting fee; a biller with no payment option starts at no fee.
+            Fee = (PaymentOptions[0].Item2?.FeeAmount ?? 0).FormatCurrency();
         }
 
         private string ModifyActiveField(string value, EditActionType action)

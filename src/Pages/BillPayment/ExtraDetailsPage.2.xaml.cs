@@ -130,7 +130,7 @@ namespace PrepaidMini.Pages.BillPayment
                 {
                     // Math.Max keeps the length at zero or more, so deleting from an empty field
                     // leaves it empty.
-                    this.details[this.ActiveField].Data = this.details[this.ActiveField].Data.Substring(0, Math.Max(0, this.details[this.ActiveField].Data.Length - 1));
+                    this.details[this.ActiveField].Data = this.details[this.ActiveField].Data?.Substring(0, Math.Max(0, this.details[this.ActiveField].Data.Length - 1));
                 }
                 this.OnPropertyChanged(nameof(this.Details));
             });

@@ -158,7 +158,7 @@ namespace PrepaidMini.Pages.BillPayment
                 if (value == "CLR")
                     details[ActiveField].Data = "";
                 else
-                    details[ActiveField].Data = details[ActiveField].Data.Substring(0, Math.Max(0, details[ActiveField].Data.Length - 1));
+                    details[ActiveField].Data = details[ActiveField].Data?.Substring(0, Math.Max(0, details[ActiveField].Data.Length - 1));
                 OnPropertyChanged("Details");
             });
         }

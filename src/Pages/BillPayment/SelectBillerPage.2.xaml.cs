@@ -74,9 +74,9 @@ namespace PrepaidMini.Pages.BillPayment
         private void UpdateBillers(string search)
         {
             // Billers is a deferred query that is re-run whenever the view enumerates it. An empty
-            // search matches every biller. Contains is an ordinal, case-sensitive match. Each
-            // biller is paired with the first letter of its LongName.
-            Billers = billers.OrderBy(biller => biller.LongName).Where(biller => biller.LongName.Contains(search)).Select(biller => new Tuple<string, ModelServer.BPBillerDetail>(biller.LongName.Substring(0, 1), biller));
+            // search matches every biller. Both sides are upper-cased, so the match ignores case.
+            // Each biller is paired with the first letter of its LongName.
+            Billers = billers.OrderBy(biller => biller.LongName).Where(biller => biller.LongName.ToUpper().Contains(search.ToUpper())).Select(biller => new Tuple<string, ModelServer.BPBillerDetail>(biller.LongName.Substring(0, 1), biller));
             OnPropertyChanged(nameof(this.Billers));
         }
         #endregion

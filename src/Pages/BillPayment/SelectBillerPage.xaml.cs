@@ -63,8 +63,8 @@ namespace PrepaidMini.Pages.BillPayment
             // Initialize Components
             InitializeComponent();
             CreateKeyboardCommands();
-            // An empty search matches every biller, since Contains("") is always true. Contains is
-            // ordinal and case-sensitive, and the hook upper-cases keys.
+            // An empty search matches every biller, since Contains("") is always true. Both sides
+            // are upper-cased, so the match ignores case.
             UpdateBillers("");
 
             // Setup the Search Visibility & Data Context
@@ -79,7 +79,7 @@ namespace PrepaidMini.Pages.BillPayment
             // Create the Items
             Billers = billers
                 .OrderBy(biller => biller.LongName)
-                .Where(biller => biller.LongName.Contains(search))
+                .Where(biller => biller.LongName.ToUpper().Contains(search.ToUpper()))
                 .Select(biller => new Tuple<String, BPBillerDetail>(biller.LongName.Substring(0, 1), biller));
 
             // Fire an event

@@ -124,9 +124,9 @@ namespace PrepaidMini.Pages.Prepaid
 
         private bool ValidateExtraDetails(string extraDetails)
         {
-            if (extraDetails == "54")
+            if (extraDetails == "53")
             {
-                if (PhoneNumber.Length < 8)
+                if ((PhoneNumber ?? "").Length < 8)
                 {
                     MessageBox.Show("You need to enter a valid phone number.", "Invalid Phone Number",
                         MessageBoxButton.OK, MessageBoxImage.Hand);
@@ -182,7 +182,7 @@ namespace PrepaidMini.Pages.Prepaid
             // "DEL" deletes one character. Every other key is upper-cased here, and the add
             // command lowercases it again.
             ICommand command = key == "DEL" ? DeleteCharCommand : AddCharCommand;
-            command.Execute(key.ToUpper());
+            command?.Execute(key.ToUpper());
         }
     }
 }

@@ -122,8 +122,8 @@ namespace PrepaidMini.Pages.Prepaid
         {
             switch (extraDetails)
             {
-                case "54":
-                    if (PhoneNumber.Length < 8)
+                case "53":
+                    if ((PhoneNumber ?? "").Length < 8)
                     {
                         MessageBox.Show("You need to enter a valid phone number.",
                             "Invalid Phone Number",
@@ -172,11 +172,11 @@ namespace PrepaidMini.Pages.Prepaid
 
             if (key == "DEL")
             {
-                DeleteCharCommand.Execute($"{key.ToUpper()}");
+                DeleteCharCommand?.Execute($"{key.ToUpper()}");
             }
             else
             {
-                AddCharCommand.Execute($"{key.ToUpper()}");
+                AddCharCommand?.Execute($"{key.ToUpper()}");
             }
         }
     }
