@@ -26,7 +26,7 @@ namespace PrepaidMini
         readonly PrepaidDatabase database;
         readonly ImageUpdates imageUpdates;
         Merchant merchant;
-        string deviceIndentifier;
+        string deviceIdentifier;
 
         public ITimer TimeoutTimer { get; } = new TimerTimeout(DateTime.Now);
 
@@ -44,19 +44,19 @@ namespace PrepaidMini
         {
             get
             {
-                if (string.IsNullOrEmpty(deviceIndentifier))
-                    return deviceIndentifier;
+                if (string.IsNullOrEmpty(deviceIdentifier))
+                    return deviceIdentifier;
 
-                deviceIndentifier = deviceIndentifier.Replace("-", "")
+                deviceIdentifier = deviceIdentifier.Replace("-", "")
                                     .Replace(":", "").ToUpper();
 
-                deviceIndentifier = deviceIndentifier.Substring(0,
-                            Math.Min(deviceIndentifier.Length, 16));
-                return deviceIndentifier;
+                deviceIdentifier = deviceIdentifier.Substring(0,
+                            Math.Min(deviceIdentifier.Length, 16));
+                return deviceIdentifier;
             }
             set
             {
-                deviceIndentifier = value;
+                deviceIdentifier = value;
             }
         }
 

@@ -28,7 +28,7 @@ namespace PrepaidMini
         private readonly PrepaidDatabase database;
         private readonly ImageUpdates imageUpdates;
         private Merchant merchant;
-        private string deviceIndentifier;
+        private string deviceIdentifier;
         public bool ForceUpdate { get; set;} = false;
         public bool ApplicationInitialized { get; set; } = false;
         public bool DisableTimeoutTimer { get; set; } = false;
@@ -56,20 +56,20 @@ namespace PrepaidMini
         {
             set
             {
-                deviceIndentifier = value;
+                deviceIdentifier = value;
             }
             get
             {
-                if (deviceIndentifier == null)
+                if (deviceIdentifier == null)
                 {
                     return null;
                 }
                 // Strips separators, uppercases and writes the result back, so repeated reads give
                 // the same value; for example "00-1a-2b-3c-4d-5e" becomes "001A2B3C4D5E".
-                deviceIndentifier = deviceIndentifier.Replace("-", "").Replace(":", "").ToUpper();
+                deviceIdentifier = deviceIdentifier.Replace("-", "").Replace(":", "").ToUpper();
                 // Caps the identifier at 16 characters; shorter values are kept whole.
-                deviceIndentifier = deviceIndentifier.Substring(0, Math.Min(deviceIndentifier.Length, 16));
-                return deviceIndentifier;
+                deviceIdentifier = deviceIdentifier.Substring(0, Math.Min(deviceIdentifier.Length, 16));
+                return deviceIdentifier;
             }
         }
         public string LastEmailEntered { get; set; } = "";

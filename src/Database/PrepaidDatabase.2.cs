@@ -708,19 +708,19 @@ namespace PrepaidMini.Database
 		}
 
 		/// <summary>
-		/// Returns whether cashiers are available in teh database
+		/// Returns whether cashiers are available in the database
 		/// </summary>
 		/// <returns><c>true</c>, if cashier is available, <c>false</c> otherwise.</returns>
 		public bool CashiersAvailable ()
 		{
-			return (GetAllCahiers ().ToList ()?.Count ?? 0) != 0;
+			return (GetAllCashiers ().ToList ()?.Count ?? 0) != 0;
 		}
 
 		/// <summary>
 		/// Returns all cashiers
 		/// </summary>
 		/// <returns>The all cahiers.</returns>
-		public IEnumerable<Cashier> GetAllCahiers ()
+		public IEnumerable<Cashier> GetAllCashiers ()
 		{
 			lock (dataLock) {
 				return database.Table<Cashier> ().OrderBy (x => x.Name);

@@ -738,11 +738,11 @@ namespace PrepaidMini.Database
         /// </summary>
         public bool CashiersAvailable()
         {
-            var cashiers = GetAllCahiers().ToList();
+            var cashiers = GetAllCashiers().ToList();
             return (cashiers?.Count ?? 0) != 0;
         }
 
-        public IEnumerable<Cashier> GetAllCahiers()
+        public IEnumerable<Cashier> GetAllCashiers()
         {
             lock (dataLock)
             {

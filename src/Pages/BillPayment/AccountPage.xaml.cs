@@ -187,7 +187,7 @@ namespace PrepaidMini.Pages.BillPayment
                     // while it stays open.
                     TimeSpan interval = biller.PostingDateTime - DateTime.Now;
 
-                    // if we're past the posting time use the cut off decription
+                    // if we're past the posting time use the cut off description
                     if (interval.TotalSeconds < 0)
                     {
                         desc = option.PaymentDescriptionAfterCutOff;
@@ -241,14 +241,14 @@ namespace PrepaidMini.Pages.BillPayment
                     field = field.Substring(0, Math.Max(0, field.Length - 1));
                     break;
 
-                // Clear the entire iput
+                // Clear the entire input
                 case EditActionType.Clear:
                     field = "";
                     break;
 
                 // Add a character.
                 default:
-                    // If we've exceeded the lenght allowed in this field, disallow it.
+                    // If we've exceeded the length allowed in this field, disallow it.
                     if (maxLength > 0 && field.Length >= maxLength)
                     {
                         SystemSounds.Beep.Play();

@@ -95,7 +95,7 @@ namespace PrepaidMini.Pages.Settings
         {
             if ( initialize )
             {
-                CashiersList = App.Initializer.Database.GetAllCahiers ().ToList ();
+                CashiersList = App.Initializer.Database.GetAllCashiers ().ToList ();
 
                 ButtonText = "Next";
 
@@ -133,7 +133,7 @@ namespace PrepaidMini.Pages.Settings
             {
                 App.Initializer.Database.DeleteCashier ( cashier.Number );
 
-                CashiersList = App.Initializer.Database.GetAllCahiers ().ToList ();
+                CashiersList = App.Initializer.Database.GetAllCashiers ().ToList ();
 
                 OnPropertyChanged ( "CashiersList" );
             }

@@ -110,7 +110,7 @@ namespace PrepaidMini.Pages.Settings
         {
             if (initialize)
             {
-                CashiersList = App.Initializer.Database.GetAllCahiers().ToList();
+                CashiersList = App.Initializer.Database.GetAllCashiers().ToList();
 
                 ButtonText = "Next";
                 activeField = 0;
@@ -141,7 +141,7 @@ namespace PrepaidMini.Pages.Settings
             {
                 App.Initializer.Database.DeleteCashier(cashier.Number);
 
-                CashiersList = App.Initializer.Database.GetAllCahiers().ToList();
+                CashiersList = App.Initializer.Database.GetAllCashiers().ToList();
                 OnPropertyChanged("CashiersList");
             }
         }
