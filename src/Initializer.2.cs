@@ -17,8 +17,8 @@ namespace PrepaidMini
 {
     public class Initializer
     {
-        public delegate void KeyboardNumericInput(object sender, string key);
-        public event KeyboardNumericInput KeyboardHook;
+        public delegate void KeyboardInput(object sender, string key);
+        public event KeyboardInput KeyboardHook;
 
         BillerUpdates billerUpdates;
         readonly ProductUpdates productUpdates;

@@ -121,8 +121,8 @@ namespace PrepaidMini
             TollsEnabled = database.IsTollsEnabled();
         }
 
-        public delegate void KeyboardNumericInput(object sender, string key);
-        public event KeyboardNumericInput KeyboardHook = null;
+        public delegate void KeyboardInput(object sender, string key);
+        public event KeyboardInput KeyboardHook = null;
 
         void KeyboardKeyUpEvent(object sender, KeyEventArgs e)
         {

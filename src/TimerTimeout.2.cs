@@ -4,25 +4,25 @@ namespace PrepaidMini
 
     public class TimerTimeout : Interfaces.ITimer
     {
-        private DateTime timer;
-        public TimerTimeout(DateTime timer)
+        private DateTime lastActivity;
+        public TimerTimeout(DateTime lastActivity)
         {
-            this.timer = timer;
+            this.lastActivity = lastActivity;
         }
 
         public DateTime Current()
         {
-            return this.timer;
+            return this.lastActivity;
         }
 
         public void Reset()
         {
-            this.timer = DateTime.Now;
+            this.lastActivity = DateTime.Now;
         }
 
         public void Expire()
         {
-            this.timer = DateTime.MaxValue;
+            this.lastActivity = DateTime.MaxValue;
         }
     }
 }

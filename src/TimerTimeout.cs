@@ -4,20 +4,20 @@ namespace PrepaidMini {
 
     public class TimerTimeout : Interfaces.ITimer {
 
-        private DateTime timer;
-        public TimerTimeout(DateTime timer) {
-            this.timer = timer;
+        private DateTime lastActivity;
+        public TimerTimeout(DateTime lastActivity) {
+            this.lastActivity = lastActivity;
         }
         public DateTime Current() {
-            return timer;
+            return lastActivity;
         }
         public void Reset() {
             // Local clock time, not UTC.
-            timer = DateTime.Now;
+            lastActivity = DateTime.Now;
         }
         public void Expire() {
             // Latest representable time; adding any positive TimeSpan to it throws.
-            timer = DateTime.MaxValue;
+            lastActivity = DateTime.MaxValue;
         }
     }
 

@@ -35,7 +35,7 @@ namespace PrepaidMini.Database
 
 			// Must run before any table work. With synchronous OFF, SQLite does not wait for
 			// writes to reach the disk, so the most recent writes can be lost on a power failure.
-			SetLockingExclusive ();
+			SetSynchronousOff ();
 
 			/// Only use this when you know the class signature hasn't been modified
 			database.CreateTable<Product> ();
@@ -65,7 +65,7 @@ namespace PrepaidMini.Database
 			database.CreateTable<Toll> ();
 		}
 
-		private void SetLockingExclusive()
+		private void SetSynchronousOff()
 		{
 			lock (dataLock) {
 				database.Execute ("PRAGMA synchronous = OFF");

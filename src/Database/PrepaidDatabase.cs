@@ -39,7 +39,7 @@ namespace PrepaidMini.Database
             database = new SQLiteConnection(Path.Combine(this.dataFolder, DatabaseName), false);
             // With synchronous OFF, SQLite does not wait for data to reach disk. Commits are
             // faster, but a power loss can lose the latest writes or corrupt the file.
-            SetLockingExclusive();
+            SetSynchronousOff();
             // CreateTable creates a missing table and adds new columns to an existing one. Rows
             // already stored are kept.
             database.CreateTable<Product>();
@@ -57,7 +57,7 @@ namespace PrepaidMini.Database
             database.CreateTable<Toll>();
         }
 
-        private void SetLockingExclusive()
+        private void SetSynchronousOff()
         {
             lock (dataLock)
             {
