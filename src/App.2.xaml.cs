@@ -72,7 +72,7 @@ namespace PrepaidMini
                 }
 
                 TimeSpan diff = DateTime.Now - Initializer.TimeoutTimer.Current();
-                if (diff.TotalSeconds > 120)
+                if (diff.TotalSeconds > Time.Timeout)
                 {
                     while (navigationWindow?.NavigationService != null)
                     {
@@ -82,7 +82,7 @@ namespace PrepaidMini
                     }
                 }
             };
-            dispatcherTimer.Interval = new TimeSpan(0, 0, 120);
+            dispatcherTimer.Interval = new TimeSpan(0, 0, Time.Timeout);
             dispatcherTimer.Start();
         }
     }

@@ -91,7 +91,7 @@ namespace PrepaidMini
 				// Ticks are 120 seconds apart, so idle time can reach nearly 240 seconds before a
 				// reset: activity 1 second after a tick shows 119 seconds at the next tick and 239
 				// at the one after.
-				if ((DateTime.Now - Initializer.TimeoutTimer.Current()).TotalSeconds > 120)
+				if ((DateTime.Now - Initializer.TimeoutTimer.Current()).TotalSeconds > Time.Timeout)
 				{
 					// Unwinds the whole back stack to the first page.
 					while (window?.NavigationService != null && window.NavigationService.CanGoBack)
@@ -100,7 +100,7 @@ namespace PrepaidMini
 					}
 				}
 			});
-			dispatcherTimer.Interval = new TimeSpan(0, 0, 120);
+			dispatcherTimer.Interval = new TimeSpan(0, 0, Time.Timeout);
 			dispatcherTimer.Start();
 		}
     }

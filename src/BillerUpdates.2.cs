@@ -63,7 +63,7 @@ namespace PrepaidMini
             return result?.Data;
         }
 
-        public async Task<Exception> DownloadBillerAsync(BPCategories category, int timeOut = 45000)
+        public async Task<Exception> DownloadBillerAsync(BPCategories category, int timeOut = Time.DownloadTimeout)
         {
             Exception error = null;
             Task saving = Task.CompletedTask;

@@ -75,7 +75,7 @@ namespace PrepaidMini
         }
 
         //called by extra service button click
-        public async Task<Exception> DownloadBillerAsync(BPCategories category, int timeOut = 45000)
+        public async Task<Exception> DownloadBillerAsync(BPCategories category, int timeOut = Time.DownloadTimeout)
         {
             Exception error = null;
             Task saving = Task.CompletedTask;

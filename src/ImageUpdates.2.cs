@@ -28,7 +28,7 @@ namespace PrepaidMini
             Directory.CreateDirectory(this.imagesFolder);
         }
 
-        private static async Task<Tuple<string, string, Exception>> DownloadFileAsync(string remotePath, string localPath = null, int timeOut = 45000)
+        private static async Task<Tuple<string, string, Exception>> DownloadFileAsync(string remotePath, string localPath = null, int timeOut = Time.DownloadTimeout)
         {
             try
             {
@@ -80,7 +80,7 @@ namespace PrepaidMini
             if (fullPath != null)
             {
                 await fullPath.ForEachAsync(
-                    s => DownloadFileAsync(string.Format("{0}/api/images/{1}", "https://updates.example", Path.GetFileNameWithoutExtension(s)), s, 45000));
+                    s => DownloadFileAsync(string.Format("{0}/api/images/{1}", "https://updates.example", Path.GetFileNameWithoutExtension(s)), s, Time.DownloadTimeout));
             }
         }
 

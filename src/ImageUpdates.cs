@@ -32,7 +32,7 @@ namespace PrepaidMini
         /// <param name="localPath">Path for the image to be stored</param>
         /// <param name="timeOut">Task cancelation timeout (default 45 seconds)</param>
         /// <returns>remote path, local path (null on failure) and the error, if any</returns>
-        private static async Task<Tuple<string, string, Exception>> DownloadFileAsync(string remotePath, string localPath = null, int timeOut = 45000) {
+        private static async Task<Tuple<string, string, Exception>> DownloadFileAsync(string remotePath, string localPath = null, int timeOut = Time.DownloadTimeout) {
             try {
                 if (remotePath == null) throw new ArgumentNullException("Remote Path not specified.");
                 if (localPath == null) throw new ArgumentNullException("Local Path not specified.");

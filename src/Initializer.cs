@@ -177,7 +177,7 @@ namespace PrepaidMini
                     {
                         database.RemoveAllBillers();
                         await categories.ForEachAsync(
-                            s => billerUpdates.DownloadBillerAsync(s, 45000), 
+                            s => billerUpdates.DownloadBillerAsync(s, Time.DownloadTimeout), 
                             (url, t) => { }
                         );
                     }

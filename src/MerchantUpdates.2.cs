@@ -37,7 +37,7 @@ namespace PrepaidMini
                                                         }
                                                     };
 
-                    await client.DownloadDataTaskAsync(new Uri(string.Format("{0}/api/merchants/IdentityBySerial/?serialNumber={1}&versionNumber={2}&extraDetails=", "https://updates.example", serialNumber, 0.10m)));
+                    await client.DownloadDataTaskAsync(new Uri(string.Format("{0}/api/merchants/IdentityBySerial/?serialNumber={1}&versionNumber={2}&extraDetails=", "https://updates.example", serialNumber, Version.Number)));
                 }
             }
             catch(Exception e)

@@ -174,7 +174,7 @@ namespace PrepaidMini.Pages
                 SerialNumber = App.Initializer.DeviceIdentifier,
                 OrderNumber = int.Parse(order.OrderResponse.Ticket ?? "0"),
                 CashierNumber = cashierNumber ?? "",
-                SoftwareVersion = $"{0.10M}",
+                SoftwareVersion = $"{Version.Number}",
                 UpdateDate = App.Initializer.Merchant.LastUpdate,
             };
 

@@ -80,7 +80,7 @@ namespace PrepaidMini.Pages.Prepaid
 
         private void InitializeExtraDetails(string extraDetails)
         {
-            if (extraDetails == "53")
+            if (extraDetails == ExtraDetail.Cuballama)
             {
                 PhoneInputVisible = Visibility.Visible;
                 NumericKeyboardVisible = Visibility.Visible;
@@ -124,7 +124,7 @@ namespace PrepaidMini.Pages.Prepaid
 
         private bool ValidateExtraDetails(string extraDetails)
         {
-            if (extraDetails == "53")
+            if (extraDetails == ExtraDetail.Cuballama)
             {
                 if ((PhoneNumber ?? "").Length < 8)
                 {

@@ -80,7 +80,7 @@ namespace PrepaidMini.Pages.Prepaid
         {
             switch (extraDetails)
             {
-                case "53":
+                case ExtraDetail.Cuballama:
                     PhoneInputVisible = Visibility.Visible;
                     NumericKeyboardVisible = Visibility.Visible;
                     InputTitle = "Enter the Sender Phone Number";
@@ -122,7 +122,7 @@ namespace PrepaidMini.Pages.Prepaid
         {
             switch (extraDetails)
             {
-                case "53":
+                case ExtraDetail.Cuballama:
                     if ((PhoneNumber ?? "").Length < 8)
                     {
                         MessageBox.Show("You need to enter a valid phone number.",

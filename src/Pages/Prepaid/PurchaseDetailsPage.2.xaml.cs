@@ -179,7 +179,7 @@ namespace PrepaidMini.Pages.Prepaid
 
             // For codes "51" and "54" the typed text is an email, and it is also sent upper-cased
             // as AccountEmail.
-            if (product.ExtraDetails == "51" || product.ExtraDetails == "54")
+            if (product.ExtraDetails == ExtraDetail.Nauta || product.ExtraDetails == ExtraDetail.CuballamaNauta)
             {
                 orderRequest.AccountEmail = orderRequest.PhoneNumber.ToUpper();
             }
@@ -192,7 +192,7 @@ namespace PrepaidMini.Pages.Prepaid
             }
 
             // Code "53" goes through the sender phone page, which finishes the request.
-            if (product.ExtraDetails == "53")
+            if (product.ExtraDetails == ExtraDetail.Cuballama)
             {
                 NavigationService.Navigate(new ProductExtraDetailsPage(product, orderRequest));
             }
@@ -204,7 +204,7 @@ namespace PrepaidMini.Pages.Prepaid
 
         private bool IsValidNautaAddress()
         {
-            if (product.ExtraDetails != "51" && product.ExtraDetails != "54")
+            if (product.ExtraDetails != ExtraDetail.Nauta && product.ExtraDetails != ExtraDetail.CuballamaNauta)
             {
                 return true;
             }
@@ -240,7 +240,7 @@ namespace PrepaidMini.Pages.Prepaid
 
             // Outside email products, only digits and "DEL" get through. Email products also
             // accept letters and symbols.
-            if (!(product.ExtraDetails == "51" || product.ExtraDetails == "54") && !"1234567890".Contains(key) && key != "DEL")
+            if (!(product.ExtraDetails == ExtraDetail.Nauta || product.ExtraDetails == ExtraDetail.CuballamaNauta) && !"1234567890".Contains(key) && key != "DEL")
             {
                 return;
             }

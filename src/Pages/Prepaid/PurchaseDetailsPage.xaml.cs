@@ -172,7 +172,7 @@ namespace PrepaidMini.Pages.Prepaid
 
             // For these two codes the entry is an email address. It is sent uppercased as
             // AccountEmail, while PhoneNumber keeps the entry as typed.
-            if ((this.product.ExtraDetails == "51" || this.product.ExtraDetails == "54"))
+            if ((this.product.ExtraDetails == ExtraDetail.Nauta || this.product.ExtraDetails == ExtraDetail.CuballamaNauta))
             {
                 addOrderRequest.AccountEmail = addOrderRequest.PhoneNumber.ToUpper();
             }
@@ -187,7 +187,7 @@ namespace PrepaidMini.Pages.Prepaid
 
             // Code "53" goes through ProductExtraDetailsPage with the prepared request; every
             // other product goes straight to PlaceOrderPage.
-            if(this.product.ExtraDetails == "53")
+            if(this.product.ExtraDetails == ExtraDetail.Cuballama)
                 NavigationService.Navigate(new ProductExtraDetailsPage(this.product, addOrderRequest));
             else
                 NavigationService.Navigate(new PlaceOrderPage(null, addOrderRequest));
@@ -199,7 +199,7 @@ namespace PrepaidMini.Pages.Prepaid
         /// </summary>
         private bool IsValidNautaAddress()
         {
-            if (this.product.ExtraDetails != "51" && this.product.ExtraDetails != "54") return true;
+            if (this.product.ExtraDetails != ExtraDetail.Nauta && this.product.ExtraDetails != ExtraDetail.CuballamaNauta) return true;
 
             var pNumber = this.product.PhoneNumber.ToUpper();
 
@@ -227,7 +227,7 @@ namespace PrepaidMini.Pages.Prepaid
             // Control keys are ignored unless the key is "DEL".
             if (!string.IsNullOrEmpty(key) && char.IsControl(key[0]) && key != "DEL")
                 return;
-            var isPhoneOrEmail = this.product.ExtraDetails == "51" || this.product.ExtraDetails == "54";
+            var isPhoneOrEmail = this.product.ExtraDetails == ExtraDetail.Nauta || this.product.ExtraDetails == ExtraDetail.CuballamaNauta;
             // Products without an email account accept only digits and DEL; email products accept
             // any printable key.
             if (!isPhoneOrEmail && !"1234567890".Contains(key) && key != "DEL")
