@@ -59,7 +59,7 @@ namespace PrepaidMini
 		private void ScheduleTimeoutTask()
 		{
 			var dispatcherTimer = new DispatcherTimer();
-			dispatcherTimer.Tick += new EventHandler((sender, e) =>
+			dispatcherTimer.Tick += (sender, e) =>
 			{
 				// No reset while updates run, on the home, reports or cashiers pages, or while an
 				// order is being placed.
@@ -99,7 +99,7 @@ namespace PrepaidMini
 						window?.NavigationService?.GoBack();
 					}
 				}
-			});
+			};
 			dispatcherTimer.Interval = new TimeSpan(0, 0, Time.Timeout);
 			dispatcherTimer.Start();
 		}

@@ -126,7 +126,7 @@ namespace PrepaidMini
 
                 updateStatus.Invoke("Updating Merchant...");
 
-                if (!string.IsNullOrEmpty(DeviceIdentifier) | forceUpdate)
+                if (!string.IsNullOrEmpty(DeviceIdentifier) || forceUpdate)
                 {
                     var oldMerchantId = merchant.MerchantId;
                     await merchantUpdates.UpdateMerchantDetails(DeviceIdentifier);
@@ -148,8 +148,7 @@ namespace PrepaidMini
                     {
                         database.RemoveAllBillers();
                         await categories.ForEachAsync(
-                            s => billerUpdates.DownloadBillerAsync(s, Time.DownloadTimeout),
-                            (url, t) => { });
+                            s => billerUpdates.DownloadBillerAsync(s, Time.DownloadTimeout));
                     }
                     BillPaymentEnabled = categories?.Count() > 0;
                     if (!BillPaymentEnabled)

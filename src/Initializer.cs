@@ -150,7 +150,7 @@ namespace PrepaidMini
                 DisableTimeoutTimer = true;
 
                 updateStatus("Updating Merchant...");
-                if (!String.IsNullOrEmpty(DeviceIdentifier) | forceUpdate)
+                if (!String.IsNullOrEmpty(DeviceIdentifier) || forceUpdate)
                 {
                     int oldMerchantId = merchant.MerchantId;
                     await merchantUpdates.UpdateMerchantDetails(DeviceIdentifier);
@@ -177,9 +177,7 @@ namespace PrepaidMini
                     {
                         database.RemoveAllBillers();
                         await categories.ForEachAsync(
-                            s => billerUpdates.DownloadBillerAsync(s, Time.DownloadTimeout), 
-                            (url, t) => { }
-                        );
+                            s => billerUpdates.DownloadBillerAsync(s, Time.DownloadTimeout));
                     }
                     // Null or empty categories disable bill payment and clear the stored
                     // categories.

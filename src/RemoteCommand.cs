@@ -17,7 +17,6 @@ namespace PrepaidMini
         public RemoteCommand(AddOrderRequest orderRequest)
         {
             if (orderRequest == null) throw new ArgumentException();
-            executeOrderRequest = null;
             addOrderRequest = orderRequest;
             addOrderRequest.OrderDate = DateTime.Now.ToString();
         }
@@ -25,7 +24,6 @@ namespace PrepaidMini
         public RemoteCommand(ExecuteOrderRequest orderRequest)
         {
             if (orderRequest == null) throw new ArgumentException();
-            addOrderRequest = null;
             executeOrderRequest = orderRequest;
         }
 

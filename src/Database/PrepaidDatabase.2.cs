@@ -276,7 +276,7 @@ namespace PrepaidMini.Database
 
 				return true;
 			} catch (Exception ex) {
-				System.Console.WriteLine ("Exception during Product Update: " + ex.Message + ", " + ex.StackTrace.ToString ());
+				System.Console.WriteLine ("Exception during Product Update: " + ex.Message + ", " + ex.StackTrace);
 				return false;
 			}
 		}
@@ -713,7 +713,7 @@ namespace PrepaidMini.Database
 		/// <returns><c>true</c>, if cashier is available, <c>false</c> otherwise.</returns>
 		public bool CashiersAvailable ()
 		{
-			return (GetAllCashiers ().ToList ()?.Count ?? 0) != 0;
+			return GetAllCashiers ().Any ();
 		}
 
 		/// <summary>

@@ -281,7 +281,7 @@ namespace PrepaidMini.Database
             }
             catch (Exception ex)
             {
-                Console.WriteLine("Exception during Product Update: " + ex.Message + ", " + ex.StackTrace.ToString());
+                Console.WriteLine("Exception during Product Update: " + ex.Message + ", " + ex.StackTrace);
                 return false;
             }
         }
@@ -707,8 +707,7 @@ namespace PrepaidMini.Database
             {
                 // Options are linked through BPBillerPayment and sorted by FeeAmount, lowest
                 // first.
-                var result = database.Query<BPBillerPaymentOption>("select * from BPBillerPaymentOption as PO inner join BPBillerPayment as BP on BP.PaymentProductId = PO.ProductId where BillerId = ? order by FeeAmount", billerId);
-                return result;
+                return database.Query<BPBillerPaymentOption>("select * from BPBillerPaymentOption as PO inner join BPBillerPayment as BP on BP.PaymentProductId = PO.ProductId where BillerId = ? order by FeeAmount", billerId);
             }
         }
 
@@ -738,8 +737,7 @@ namespace PrepaidMini.Database
         /// </summary>
         public bool CashiersAvailable()
         {
-            var cashiers = GetAllCashiers().ToList();
-            return (cashiers?.Count ?? 0) != 0;
+            return GetAllCashiers().Any();
         }
 
         public IEnumerable<Cashier> GetAllCashiers()

@@ -50,7 +50,7 @@ namespace PrepaidMini.Pages
             }
         }
 
-        private string busyMessage { get; set; }
+        private string busyMessage;
         public string BusyMessage
         {
             get { return busyMessage; }

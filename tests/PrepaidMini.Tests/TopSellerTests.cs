@@ -24,7 +24,7 @@ namespace PrepaidMini.Tests
         [Fact]
         public void UpdateSalesIndexesInsertsThenUpdatesByCode()
         {
-            var a = SaveProduct("A", ProductType.DomesticTopup);
+            SaveProduct("A", ProductType.DomesticTopup);
             Database.UpdateSalesIndexes(new List<SalesIndexResponse> { Index("A", 1), Index("ELSEWHERE", 3) });
 
             Assert.True(Database.UpdateSalesIndexes(new List<SalesIndexResponse> { Index("A", 5) }));

@@ -98,7 +98,7 @@ Printed:{DateTime.Now:g}
 
         public string GenerateDemoReport(ReportRequest reportRequest)
         {
-            var total = (decimal) 0;
+            var total = 0m;
 
             var result = new StringBuilder();
 
@@ -107,20 +107,19 @@ Printed:{DateTime.Now:g}
             // Sales are grouped per cashier in date order. Cashiers with no sales in range are
             // left out, and an empty range prints only the header and a zero total.
             var report = this.Report.Where(x => x.Date >= dates.Item1 && x.Date < dates.Item2)
-                .OrderBy(x => x.Cashier).ThenBy(x => x.Date).GroupBy(x => x.Cashier).Select(x => x);
+                .OrderBy(x => x.Cashier).ThenBy(x => x.Date).GroupBy(x => x.Cashier);
 
             foreach (var cashierSales in report)
             {
                 var subTotal = cashierSales.Sum(x => x.Price);
 
-                result.Append($"{this.BuildCashierSection(cashierSales)}");
+                result.Append(this.BuildCashierSection(cashierSales));
                 result.Append($"SubTotal: {subTotal:C2}^");
                 result.Append("--------------------");
 
                 total += subTotal;
             }
-            var toPrint = $"{this.GetReportHeader()}^{result}^Total:    {total:C2}";
-            return toPrint;
+            return $"{this.GetReportHeader()}^{result}^Total:    {total:C2}";
         }
     }
 }

@@ -94,7 +94,7 @@ CLEARWATER:(555)-5550107";
         public string GetTicket()
         {
             return $"{this.GetTicketHeader()}^{this.GetTicketDetails(this.orderRequest)}^" +
-                                 $"Pin Number: 1234567890" +
+                                 "Pin Number: 1234567890" +
                                  $"^Phone Number:{App.Initializer.CurrentProduct.PhoneNumber}" +
                                 $"^{this.GetTicketFooter()}";
         }

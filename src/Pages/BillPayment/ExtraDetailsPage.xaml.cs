@@ -215,7 +215,7 @@ namespace PrepaidMini.Pages.BillPayment
             {
                 // Counts space-separated words and ignores repeated spaces. "ANN  LEE" gives 2
                 // parts, while a single word is rejected.
-                var parts = String.IsNullOrEmpty(details[ActiveField].Data) ? new string[] { } : details[ActiveField].Data.Trim().Split(' ').Where(x => !String.IsNullOrEmpty(x)).ToArray(); ;
+                var parts = String.IsNullOrEmpty(details[ActiveField].Data) ? new string[] { } : details[ActiveField].Data.Trim().Split(' ').Where(x => !String.IsNullOrEmpty(x)).ToArray();
                 if (parts.Count() < 2)
                 {
                     MessageBox.Show("You need to write the First and Last Name in this field.", "Error", MessageBoxButton.OK, MessageBoxImage.Error);

@@ -124,7 +124,7 @@ namespace PrepaidMini.Pages.BillPayment
         private void ListView_MouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
             // Only implement double click on the mouse
-            var control = (sender as ListView);
+            var control = sender as ListView;
             // The ListView uses single selection, so exactly one item is expected here.
             if (control.SelectedItems.Count == 1)
             {

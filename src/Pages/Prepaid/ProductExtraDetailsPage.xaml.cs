@@ -172,11 +172,11 @@ namespace PrepaidMini.Pages.Prepaid
 
             if (key == "DEL")
             {
-                DeleteCharCommand?.Execute($"{key.ToUpper()}");
+                DeleteCharCommand?.Execute(key.ToUpper());
             }
             else
             {
-                AddCharCommand?.Execute($"{key.ToUpper()}");
+                AddCharCommand?.Execute(key.ToUpper());
             }
         }
     }

@@ -145,7 +145,7 @@ namespace PrepaidMini.Pages.Prepaid
                 return;
             }
             // 0 means no amount was picked, including a click on a padding entry.
-            if (Product.SelectedAmount == (decimal)0.00)
+            if (Product.SelectedAmount == 0)
             {
                 MessageBox.Show("Select one of the available amounts to purchase.", "Invalid Amount", MessageBoxButton.OK,
                     MessageBoxImage.Hand);
@@ -172,7 +172,7 @@ namespace PrepaidMini.Pages.Prepaid
 
             // For these two codes the entry is an email address. It is sent uppercased as
             // AccountEmail, while PhoneNumber keeps the entry as typed.
-            if ((this.product.ExtraDetails == ExtraDetail.Nauta || this.product.ExtraDetails == ExtraDetail.CuballamaNauta))
+            if (this.product.ExtraDetails == ExtraDetail.Nauta || this.product.ExtraDetails == ExtraDetail.CuballamaNauta)
             {
                 addOrderRequest.AccountEmail = addOrderRequest.PhoneNumber.ToUpper();
             }

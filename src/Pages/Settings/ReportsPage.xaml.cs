@@ -256,8 +256,6 @@ namespace PrepaidMini.Pages.Settings
 
             if (deliveryMethod == "email")
             {
-                EmailService es = new EmailService();
-
                 // Offer the last address that sent successfully; declining falls through to manual
                 // entry.
                 if (string.IsNullOrEmpty(App.Initializer.LastEmailEntered) == false)

@@ -21,7 +21,7 @@ namespace PrepaidMini.Pages.Settings
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
 
-        string busyMessage { get; set; }
+        string busyMessage;
         public string BusyMessage
         {
             get

@@ -20,13 +20,7 @@ namespace PrepaidMini.Pages.Settings
 
 
         #region BusyInformation
-        /// <summary>
-        /// Gets or sets the busy message.
-        /// </summary>
-        /// <value>
-        /// The busy message.
-        /// </value>
-        private string busyMessage { get; set; }
+        private string busyMessage;
 
         /// <summary>
         /// Gets or sets the busy message.
