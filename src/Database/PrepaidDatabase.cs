@@ -79,7 +79,7 @@ namespace PrepaidMini.Database
                     return merchant;
                 }
             }
-            return SaveMerchantDetails(new Model.Database.Merchant());
+            return SaveMerchantDetails(new Merchant());
         }
 
         /// <summary>
@@ -113,8 +113,8 @@ namespace PrepaidMini.Database
                 var carrier = database.Table<Carrier>().FirstOrDefault(x => x.Name.Equals(carrierName));
                 if (carrier == null)
                 {
-                    database.Insert(new Model.Database.Carrier { Name = carrierName });
-                    return database.Table<Model.Database.Carrier>().FirstOrDefault(x => x.Name.Equals(carrierName)).ID;
+                    database.Insert(new Carrier { Name = carrierName });
+                    return database.Table<Carrier>().FirstOrDefault(x => x.Name.Equals(carrierName)).ID;
                 }
                 return carrier.ID;
             }
@@ -131,8 +131,8 @@ namespace PrepaidMini.Database
                 var country = database.Table<Country>().FirstOrDefault(x => x.Name.ToUpper().Equals(countryName.ToUpper()));
                 if (country == null)
                 {
-                    database.Insert(new Model.Database.Country { Name = countryName.Capitalize(), CountryCode = countryCode });
-                    return database.Table<Model.Database.Country>().FirstOrDefault(x => x.Name.ToUpper().Equals(countryName.ToUpper())).ID;
+                    database.Insert(new Country { Name = countryName.Capitalize(), CountryCode = countryCode });
+                    return database.Table<Country>().FirstOrDefault(x => x.Name.ToUpper().Equals(countryName.ToUpper())).ID;
                 }
                 return country.ID;
             }
@@ -171,25 +171,25 @@ namespace PrepaidMini.Database
                 switch (productType)
                 {
                     case ProductType.SunPass:
-                        var toll = database.Table<Model.Database.Toll>().FirstOrDefault(x => x.ProductID == productId);
+                        var toll = database.Table<Toll>().FirstOrDefault(x => x.ProductID == productId);
                         if (toll == null)
                         {
-                            database.Insert(new Model.Database.Toll { ProductID = productId, MinAmount = serverProduct.MinAmount, MaxAmount = serverProduct.MaxAmount });
-                            toll = database.Table<Model.Database.Toll>().FirstOrDefault(x => x.ProductID == productId);
+                            database.Insert(new Toll { ProductID = productId, MinAmount = serverProduct.MinAmount, MaxAmount = serverProduct.MaxAmount });
+                            toll = database.Table<Toll>().FirstOrDefault(x => x.ProductID == productId);
                         }
                         return toll.ID;
                     case ProductType.LongDistance:
-                        var longDistance = database.Table<Model.Database.LongDistance>().FirstOrDefault(x => x.ProductID == productId);
+                        var longDistance = database.Table<LongDistance>().FirstOrDefault(x => x.ProductID == productId);
                         if (longDistance == null)
                         {
-                            database.Insert(new Model.Database.LongDistance { ProductID = productId });
-                            longDistance = database.Table<Model.Database.LongDistance>().FirstOrDefault(x => x.ProductID == productId);
+                            database.Insert(new LongDistance { ProductID = productId });
+                            longDistance = database.Table<LongDistance>().FirstOrDefault(x => x.ProductID == productId);
                         }
                         return longDistance.ID;
                     case ProductType.Pinless:
                     case ProductType.DomesticTopup:
                     case ProductType.InternationalTopup:
-                        var reload = database.Table<Model.Database.Reloads>().FirstOrDefault(x => x.ProductID == productId);
+                        var reload = database.Table<Reloads>().FirstOrDefault(x => x.ProductID == productId);
                         if (reload == null)
                         {
                             // IsInternational is -1 for pinless products, 0 when the country
@@ -197,7 +197,7 @@ namespace PrepaidMini.Database
                             // example, "United States" gives 0 and "Mexico" gives 1. The removal
                             // queries and GetReloadProducts filter on these values, so pinless
                             // rows never match the domestic or international filters.
-                            database.Insert(new Model.Database.Reloads
+                            database.Insert(new Reloads
                             {
                                 ProductID = productId,
                                 MinAmount = serverProduct.MinAmount,
@@ -205,7 +205,7 @@ namespace PrepaidMini.Database
                                 IsPinless = productType == ProductType.Pinless,
                                 IsInternational = productType == ProductType.Pinless ? -1 : Convert.ToInt32(!serverProduct.Country.ToUpper().StartsWith("UNITED STATES"))
                             });
-                            reload = database.Table<Model.Database.Reloads>().FirstOrDefault(x => x.ProductID == productId);
+                            reload = database.Table<Reloads>().FirstOrDefault(x => x.ProductID == productId);
                         }
                         return reload.ID;
                     default:
@@ -316,7 +316,7 @@ namespace PrepaidMini.Database
                             database.Query<Product>(string.Format("delete from Product where id in (select P.id from Product AS P inner join Reloads as R on R.ProductID = P.ID where R.IsInternational = 1 AND P.Code not in {0})", productCodes));
                             break;
                         case ProductType.SunPass:
-                            database.Query<Model.Database.Product>(string.Format("delete from Product where Type = ? and Code not in {0}", productCodes), (int)ProductType.SunPass);
+                            database.Query<Product>(string.Format("delete from Product where Type = ? and Code not in {0}", productCodes), (int)ProductType.SunPass);
                             break;
                         default:
                             break;
@@ -324,9 +324,9 @@ namespace PrepaidMini.Database
                     // These three deletes remove detail rows whose product no longer exists,
                     // across all types, not only the type being refreshed. Query<T> only sets the
                     // row mapping, and a delete returns no rows.
-                    database.Query<Model.Database.LongDistance>("delete from LongDistance where ProductId not in (select id from Product)");
-                    database.Query<Model.Database.LongDistance>("delete from Reloads where ProductId not in (select id from Product)");
-                    database.Query<Model.Database.LongDistance>("delete from Toll where ProductId not in (select id from Product)");
+                    database.Query<LongDistance>("delete from LongDistance where ProductId not in (select id from Product)");
+                    database.Query<LongDistance>("delete from Reloads where ProductId not in (select id from Product)");
+                    database.Query<LongDistance>("delete from Toll where ProductId not in (select id from Product)");
 
                     return true;
                 }
@@ -417,7 +417,7 @@ namespace PrepaidMini.Database
                 // The integer value of destination is compared directly with IsInternational. It
                 // must therefore equal the values written in SaveProductType: 0 for domestic and 1
                 // for international.
-                return database.Query<Model.Database.Product>("select P.* from Product as P inner join Reloads as R on R.ProductId = P.ID where R.IsInternational == ? and R.IsPinless = 0", (int)destination);
+                return database.Query<Product>("select P.* from Product as P inner join Reloads as R on R.ProductId = P.ID where R.IsInternational == ? and R.IsPinless = 0", (int)destination);
             }
         }
 
@@ -425,7 +425,7 @@ namespace PrepaidMini.Database
         {
             lock (dataLock)
             {
-                return database.Query<Model.Database.Product>("select P.* from Product as P inner join Reloads as R on R.ProductId = P.ID where R.IsPinless = 1");
+                return database.Query<Product>("select P.* from Product as P inner join Reloads as R on R.ProductId = P.ID where R.IsPinless = 1");
             }
         }
 
@@ -433,7 +433,7 @@ namespace PrepaidMini.Database
         {
             lock (dataLock)
             {
-                return database.Query<Model.Database.Product>("select P.* from Product as P inner join LongDistance as L on L.ProductId = P.ID");
+                return database.Query<Product>("select P.* from Product as P inner join LongDistance as L on L.ProductId = P.ID");
             }
         }
 
@@ -445,7 +445,7 @@ namespace PrepaidMini.Database
         {
             lock (dataLock)
             {
-                return database.Table<Model.Database.Product>()
+                return database.Table<Product>()
                     .Where(x => x.Name.ToLower().Contains(productName.ToLower()))
                     .OrderBy(y => y.Name).ToList();
             }
@@ -455,7 +455,7 @@ namespace PrepaidMini.Database
         {
             lock (dataLock)
             {
-                return database.Table<Model.Database.Product>()
+                return database.Table<Product>()
                     .Where(x => x.CountryCode == countryCode)
                     .OrderBy(y => y.Name).ToList();
             }
@@ -465,7 +465,7 @@ namespace PrepaidMini.Database
         {
             lock (dataLock)
             {
-                return database.Table<Model.Database.Country>()
+                return database.Table<Country>()
                     .Where(x => x.Name.Contains(countryName))
                     .OrderBy(y => y.Name).ToList();
             }
@@ -477,7 +477,7 @@ namespace PrepaidMini.Database
             {
                 // The results are grouped by name, so each country appears once no matter how many
                 // products point to its code.
-                return database.Query<Model.Database.Country>("select c.* from Country as c inner join product as p on p.countryCode = c.CountryCode group by c.name");
+                return database.Query<Country>("select c.* from Country as c inner join product as p on p.countryCode = c.CountryCode group by c.name");
             }
         }
         
@@ -485,7 +485,7 @@ namespace PrepaidMini.Database
         {
             lock (dataLock)
             {
-                return database.Table<Model.Database.Reloads>().Where(x => x.ProductID == product.ID).FirstOrDefault();
+                return database.Table<Reloads>().Where(x => x.ProductID == product.ID).FirstOrDefault();
             }
         }
 
